@@ -101,6 +101,7 @@ public class TCS_MenuHandlerMainMenu : MonoBehaviour
     {
 
         Invoke("CallCharBoost", 2f);
+        StartCoroutine("InitializeUnityAds", 3f);
 
         // Gameplay speed for the whole menu scene comes from the shared properties asset; the
         // default there is 1.2, so menu animations run faster than real time.
