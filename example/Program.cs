@@ -43,7 +43,8 @@ public class Host
         };
         Resources.assets["TCS_PlayerVehicles"] = vehicles;
 
-        Engine.sceneBuilder = name => Stage();
+        // Any stage name SelectScene chose loads the stage; with none chosen there is no scene to load.
+        Engine.sceneBuilder = name => name == "" ? null : Stage();
         Engine.Load(Menu());
     }
 
@@ -138,7 +139,7 @@ public class Host
         {
             Command(line.Trim().Split(' ', 2));
         }
-        catch (Exception e) when (e is FormatException || e is KeyNotFoundException || e is NullReferenceException)
+        catch (Exception e)
         {
             Console.WriteLine("Can't do that: " + e.Message);
         }

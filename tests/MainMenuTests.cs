@@ -26,6 +26,7 @@ public class MainMenuTests
         Host host = Launch();
         Assert.Equal(1.2f, Time.timeScale);
         Assert.Equal(50, Application.targetFrameRate);
+        Assert.True(PlayerPrefs.HasKey("PlayerCoins"));
         Assert.Contains("coins 0 | showing: backgroundMenu entranceMenu | price  | car -", host.Screen());
         Assert.Equal(3, Engine.roots.Count(g => g.name.EndsWith("(Clone)") && !g.activeSelf));
 
