@@ -172,9 +172,9 @@ public class TCS_MenuHandlerMainMenu : MonoBehaviour
     void Update()
     {
         DisplayingUI();
-        // The rewarded-video button is shown only while an ad is ready, and this is checked every
-        // frame.
-        if (Advertisement.IsReady())
+        // The rewarded-video button is shown only while the rewarded ad is ready, and this is checked
+        // every frame.
+        if (Advertisement.IsReady(placementId))
         {
             getCashRewardedVideo.gameObject.SetActive(true);
         }
@@ -532,7 +532,7 @@ public class TCS_MenuHandlerMainMenu : MonoBehaviour
 
     }
 
-    static void Applicationquit()
+    void Applicationquit()
     {
         Application.Quit();
 

@@ -170,7 +170,8 @@ public class TCS_PlayerHandler : MonoBehaviour
             if (col.CompareTag("DeadZone"))
             {
                 gameObject.SendMessage("DisableController", SendMessageOptions.DontRequireReceiver);
-                TCS_GameplayHandler.Instance.GameOver(TCS_GameplayHandler.GameOverState.GameOver);
+                if (TCS_GameplayHandler.Instance)
+                    TCS_GameplayHandler.Instance.GameOver(TCS_GameplayHandler.GameOverState.GameOver);
             }
 
             if (col.CompareTag("MagicBox"))
@@ -180,7 +181,8 @@ public class TCS_PlayerHandler : MonoBehaviour
                 col.gameObject.SetActive(false);
                 RCC_CreateAudioSource.NewAudioSource(gameObject, TCS_Properties.Instance.earnedCoin.ToString(), 0f, 0f, .3f, TCS_Properties.Instance.earnedCoin, false, true, true);
                 gameObject.SendMessage("DisableController", SendMessageOptions.DontRequireReceiver);
-                TCS_GameplayHandler.Instance.GameOver(TCS_GameplayHandler.GameOverState.Win);
+                if (TCS_GameplayHandler.Instance)
+                    TCS_GameplayHandler.Instance.GameOver(TCS_GameplayHandler.GameOverState.Win);
             }
         }
     }

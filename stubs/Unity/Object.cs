@@ -189,11 +189,11 @@ namespace UnityEngine
     {
         internal bool awoken, started;
 
-        // Calls a method of this behaviour by name, private and static ones too, as Unity's messages do.
+        // Calls an instance method of this behaviour by name, private ones too, as Unity's messages do.
         internal bool Call(string method, object value, out object result)
         {
-            MethodInfo m = GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic);
-            result = m?.Invoke(m.IsStatic ? null : this, BindingFlags.DoNotWrapExceptions, null, m.GetParameters().Length == 0 ? null : new[] { value }, null);
+            MethodInfo m = GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+            result = m?.Invoke(this, BindingFlags.DoNotWrapExceptions, null, m.GetParameters().Length == 0 ? null : new[] { value }, null);
             return m != null;
         }
 
