@@ -92,7 +92,7 @@ public class TCS_MenuHandlerMainMenu : MonoBehaviour
         print("Chartboost Has Interstitial " + Chartboost.hasInterstitial(CBLocation.HomeScreen));
     }
 
-    void CallCharBoost()
+    void CallChartboost()
     {
         Chartboost.showInterstitial(CBLocation.HomeScreen);
     }
@@ -100,7 +100,7 @@ public class TCS_MenuHandlerMainMenu : MonoBehaviour
     void Start()
     {
 
-        Invoke("CallCharBoost", 2f);
+        Invoke("CallChartboost", 2f);
         StartCoroutine("InitializeUnityAds", 3f);
 
         // Gameplay speed for the whole menu scene comes from the shared properties asset; the
@@ -301,9 +301,9 @@ public class TCS_MenuHandlerMainMenu : MonoBehaviour
     }
 
     #region Selecting
-    public void SelectScene(string selectedLevelIndex)
+    public void SelectScene(string selectedSceneName)
     {
-        PlayerPrefs.SetString("SceneIndex", selectedLevelIndex);
+        PlayerPrefs.SetString("SceneIndex", selectedSceneName);
     }
 
     public void SelectMode(int selectedModeIndex)
@@ -493,11 +493,11 @@ public class TCS_MenuHandlerMainMenu : MonoBehaviour
                 Debug.Log("The ad was successfully shown.");
                 // The balance is read fresh from PlayerPrefs so that changes made while the ad was
                 // playing are kept.
-                var ammount = PlayerPrefs.GetInt("PlayerCoins");
-                ammount += 500;
-                PlayerPrefs.SetInt("PlayerCoins", ammount);
+                var amount = PlayerPrefs.GetInt("PlayerCoins");
+                amount += 500;
+                PlayerPrefs.SetInt("PlayerCoins", amount);
 
-                coinsText.text = ammount + "";
+                coinsText.text = amount + "";
                 break;
 
             case ShowResult.Skipped:
@@ -511,7 +511,7 @@ public class TCS_MenuHandlerMainMenu : MonoBehaviour
     }
     #endregion
 
-    #region QuitAppliction Logic with Admob
+    #region QuitApplication Logic with Admob
 
     public void Exit()
     {
