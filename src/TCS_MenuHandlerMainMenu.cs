@@ -140,7 +140,7 @@ public class TCS_MenuHandlerMainMenu : MonoBehaviour
         // shares its indices with the vehicles array and vehicleIndex addresses both.
         for (int i = 0; i < TCS_PlayerVehicles.Instance.vehicles.Length; i++)
         {
-            GameObject instPlayer = Instantiate(TCS_PlayerVehicles.Instance.vehicles[i].vehicle.gameObject, spawnTransform.position, spawnTransform.rotation);
+            GameObject instPlayer = Instantiate(TCS_PlayerVehicles.Instance.vehicles[i].vehicle, spawnTransform.position, spawnTransform.rotation);
             // The showroom copies must not take input; receivers that lack DisableController are
             // ignored rather than raising an error.
             instPlayer.SendMessage("DisableController", SendMessageOptions.DontRequireReceiver);
@@ -176,11 +176,11 @@ public class TCS_MenuHandlerMainMenu : MonoBehaviour
         // every frame.
         if (Advertisement.IsReady(placementId))
         {
-            getCashRewardedVideo.gameObject.SetActive(true);
+            getCashRewardedVideo.SetActive(true);
         }
         else
         {
-            getCashRewardedVideo.gameObject.SetActive(false);
+            getCashRewardedVideo.SetActive(false);
         }
 
     }
@@ -335,8 +335,7 @@ public class TCS_MenuHandlerMainMenu : MonoBehaviour
 
     void StartSceneAfterDelay()
     {
-        string loadLevel = PlayerPrefs.GetString("SceneIndex");
-        SceneManager.LoadScene(loadLevel);
+        SceneManager.LoadScene(PlayerPrefs.GetString("SceneIndex"));
     }
     #endregion
 

@@ -55,8 +55,8 @@ public class TCS_PlayerHandler : MonoBehaviour
                 }
                 else if (overSpeedCoins != 0)
                 {
-                    totalCoins += Mathf.CeilToInt((float)overSpeedCoins);
-                    TCS_Viewport.Instance.ShowPoints(Mathf.CeilToInt((float)overSpeedCoins));
+                    totalCoins += Mathf.CeilToInt(overSpeedCoins);
+                    TCS_Viewport.Instance.ShowPoints(Mathf.CeilToInt(overSpeedCoins));
                     overSpeedCoins = 0;
                     overSpeedCoinsFloat = 0;
                 }
@@ -75,8 +75,8 @@ public class TCS_PlayerHandler : MonoBehaviour
                 }
                 else if (overSpeedCoins != 0)
                 {
-                    totalCoins += Mathf.CeilToInt((float)overSpeedCoins);
-                    TCS_Viewport.Instance.ShowPoints(Mathf.CeilToInt((float)overSpeedCoins));
+                    totalCoins += Mathf.CeilToInt(overSpeedCoins);
+                    TCS_Viewport.Instance.ShowPoints(Mathf.CeilToInt(overSpeedCoins));
                     overSpeedCoins = 0;
                     overSpeedCoinsFloat = 0;
                 }
@@ -107,7 +107,7 @@ public class TCS_PlayerHandler : MonoBehaviour
         // stops and the game ends.
         if (totalEnergy < 0)
         {
-            totalCoins += Mathf.CeilToInt((float)overSpeedCoins);
+            totalCoins += Mathf.CeilToInt(overSpeedCoins);
             overSpeedCoins = 0;
             overSpeedCoinsFloat = 0;
             gameObject.SendMessage("DisableController", SendMessageOptions.DontRequireReceiver);
@@ -278,7 +278,7 @@ public class TCS_PlayerHandler : MonoBehaviour
 
         if (TCS_GameplayHandler.Instance && TCS_GameplayHandler.Instance._gameType == TCS_GameplayHandler.GameType.highwayMode && col.gameObject.layer == LayerMask.NameToLayer("TrafficCar"))
         {
-            totalCoins += Mathf.CeilToInt((float)overSpeedCoins);
+            totalCoins += Mathf.CeilToInt(overSpeedCoins);
             overSpeedCoins = 0;
             overSpeedCoinsFloat = 0;
             gameObject.SendMessage("DisableController", SendMessageOptions.DontRequireReceiver);
