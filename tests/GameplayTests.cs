@@ -3,7 +3,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// Jobs 16–23 of shared/JOBS.md, through the stage as example/ builds it when the menu starts a round.
+// Rounds on the stage as example/ builds it when the menu starts a round.
 public class GameplayTests
 {
     readonly string prefs = Path.GetTempFileName();

@@ -6,7 +6,7 @@ using Xunit;
 // The engine's state is static: one launch at a time.
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
-// Jobs 1–15 of shared/JOBS.md, through the menu scene as example/ builds it; each test is a fresh launch.
+// The main menu, through the menu scene as example/ builds it; each test is a fresh launch.
 public class MainMenuTests
 {
     readonly string prefs = Path.GetTempFileName();
